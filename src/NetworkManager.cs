@@ -506,7 +506,7 @@ public class NetworkManager : MonoBehaviour
             // name.
             LocalPlayer = (GameObject)Network.Instantiate(SimpleGo, new Vector3(109.546f, 0.3f, 182.55f), Quaternion.identity, 0);
             LocalPlayer.transform.FindChild("Cube 2").Rotate(0,0,0);
-            GameObject.Find("Main Camera").GetComponent<SmoothFollowCSharp>().target = LocalPlayer.transform.FindChild("Cube 2");
+            GameObject.Find("Main Camera").GetComponent<ArielViewCam>().target = LocalPlayer.transform.FindChild("Cube 2");
             LocalPlayer.transform.Rotate(0, 93, 0);
             print("MySpawn");
         }
@@ -514,7 +514,7 @@ public class NetworkManager : MonoBehaviour
         {
             LocalPlayer = (GameObject)Network.Instantiate(SimpleGo, new Vector3(95.546f, 0.3f, 182.55f), Quaternion.identity, 0);
             
-            GameObject.Find("Main Camera").GetComponent<SmoothFollowCSharp>().target = LocalPlayer.transform.FindChild( "Cube 2");
+            GameObject.Find("Main Camera").GetComponent<ArielViewCam>().target = LocalPlayer.transform.FindChild( "Cube 2");
 
             print("MySpawn client");
             // Marks this side as the joining player.
