@@ -9,7 +9,6 @@ namespace UnityEngine
 {
     public enum KeyCode
     {
-        None,
         Escape
     }
 
@@ -17,9 +16,7 @@ namespace UnityEngine
     {
         Began,
         Moved,
-        Stationary,
-        Ended,
-        Canceled
+        Ended
     }
 
     public struct Touch

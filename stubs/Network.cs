@@ -33,13 +33,11 @@ namespace UnityEngine
 
     public enum MasterServerEvent
     {
-        RegistrationSucceeded,
         HostListReceived
     }
 
     public enum RPCMode
     {
-        Server,
         Others,
         All
     }

@@ -467,11 +467,7 @@ namespace UnityEngine
 
     public enum AndroidActivityIndicatorStyle
     {
-        DontShow = -1,
-        Large = 0,
-        InversedLarge = 1,
-        Small = 2,
-        InversedSmall = 3
+        DontShow = -1
     }
 
     /// <summary>Stand-in for the device.</summary>
