@@ -235,7 +235,7 @@ namespace UnityEngine
             }) { IsBackground = true }.Start();
         }
 
-        static void Post(Action work)
+        internal static void Post(Action work)
         {
             lock (SceneManager.posted) SceneManager.posted.Enqueue(work);
         }
@@ -404,7 +404,7 @@ namespace UnityEngine
             var rooms = Directory.Exists(Folder) ? Directory.GetFiles(Folder, "*.room").OrderBy(f => f) : Enumerable.Empty<string>();
             list = rooms.Select(File.ReadAllLines).Where(l => l.Length == 4 && l[0] == gameTypeName)
                 .Select(l => new HostData { gameType = l[0], gameName = l[1], ip = new[] { l[2] }, port = int.Parse(l[3]) }).ToArray();
-            lock (SceneManager.posted) SceneManager.posted.Enqueue(() => SceneManager.Broadcast("OnMasterServerEvent", MasterServerEvent.HostListReceived));
+            Network.Post(() => SceneManager.Broadcast("OnMasterServerEvent", MasterServerEvent.HostListReceived));
         }
 
         public static HostData[] PollHostList() => list;

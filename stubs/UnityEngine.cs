@@ -31,12 +31,7 @@ namespace UnityEngine
 
         internal static GameObject Owner(Object o) => o as GameObject ?? ((Component)o).gameObject;
 
-        public static void DontDestroyOnLoad(Object target)
-        {
-            var root = Owner(target).transform;
-            while (root.parent is not null) root = root.parent;
-            root.gameObject.keep = true;
-        }
+        public static void DontDestroyOnLoad(Object target) => Owner(target).transform.root.gameObject.keep = true;
 
         public static void Destroy(Object target)
         {
@@ -192,6 +187,8 @@ namespace UnityEngine
                 rotation = r;
             }
         }
+
+        public Transform root => parentTransform is null ? this : parentTransform.root;
 
         internal void SetParent(Transform value)
         {
