@@ -144,9 +144,9 @@ public class MenuScript : MonoBehaviour
             ShowQuit();
         }
         
-        // While IsQuit is false, no() runs every frame, showing Menu and setting Time.timeScale to
-        // 1 each frame.
-        if (IsQuit == false)
+        // no() runs once, when Escape closes the quit dialog, so a pause or the no-internet panel
+        // is left as it is.
+        if (IsQuit == false && QuitDailog.activeSelf)
         {
             no();
         }
@@ -160,6 +160,7 @@ public class MenuScript : MonoBehaviour
 
     public void Restart()
     {
+        Time.timeScale = 1;
         Application.LoadLevel("MainMenu");
     }
 

@@ -72,6 +72,10 @@ public class Movments : MonoBehaviour {
 
 
 
+		smallWalkRect = new Rect (Screen.width * 0.02f ,Screen.height * 0.63f,Screen.width * 0.1f , Screen.width* 0.1f * 138f/135f);
+		bigWalkRect = new Rect (Screen.width * 0.01f - 0.01f ,Screen.height * 0.62f-0.01f,Screen.width * 0.12f , Screen.width* 0.12f *138f/135f);
+		smallSitRect = new Rect (Screen.width * 0.26f ,Screen.height * 0.63f,Screen.width * 0.1f , Screen.width* 0.1f * 138f/135f);
+		bigSitRect = new Rect (Screen.width * 0.25f - 0.01f ,Screen.height * 0.62f-0.01f,Screen.width * 0.12f , Screen.width* 0.12f *138f/135f);
 		smallRunRect = new Rect (Screen.width * 0.14f ,Screen.height * 0.63f,Screen.width * 0.1f , Screen.width* 0.1f * 138f/135f);
 		// The big button is 12% of screen width against 10%, starting 1% of width further left and
 		// 1% of height higher. On a 1080-wide screen that is 129.6 by about 132.5 pixels, against
@@ -155,7 +159,7 @@ public class Movments : MonoBehaviour {
 
 	
 
-		if(Input.GetKey("up"))
+		if(Input.GetKey("up") && GetComponent<NetworkView>().isMine)
 				{
 		
 				
@@ -163,7 +167,7 @@ public class Movments : MonoBehaviour {
 						transform.Translate (Vector3.forward * Time.deltaTime * speed);
 						anim.CrossFade ("Run Cat");
 				}
-		if(Input.GetKey("down"))
+		if(Input.GetKey("down") && GetComponent<NetworkView>().isMine)
 				{
 		
 				

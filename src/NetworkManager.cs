@@ -156,6 +156,8 @@ public class NetworkManager : MonoBehaviour
             
             }
         }
+        else
+            BackGamePlayClien.SetActive(false);
 
         // Each side shows the quit panel only when the other side quit. The client reacts to
         // player1Quittt being true, the server to it being false.

@@ -55,7 +55,7 @@ public class PlayerMoveToHide : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
  
-		if (horiz == 0) {
+		if (horiz == 0 && vert <= 0.1) {
 				
 			anim.Play ("Idle 2 Cat");
  
@@ -154,7 +154,7 @@ public class PlayerMoveToHide : MonoBehaviour {
  
 			}
  
-			if (horiz < -0.05 || vert < -0.15) {
+			else if (horiz < -0.05 || vert < -0.15) {
  
 				transform.Rotate (new Vector3 (0, horiz * 1.0f, 0));
  

@@ -18,11 +18,13 @@ public class test : MonoBehaviour {
 		if (www.error != null) {
 			print ("faild to connect to internet, trying after 2 seconds.");
 			yield return new WaitForSeconds (2);
+			www.Dispose ();
 			www = new WWW ("www.google.com");
 			StartCoroutine (checkConniction ());
 		} else {
 			print ("connected to internet");
 			yield return new WaitForSeconds (5);
+			www.Dispose ();
 			www = new WWW ("www.google.com");
 			StartCoroutine (checkConniction ());
 		}

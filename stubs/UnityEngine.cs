@@ -373,9 +373,19 @@ namespace UnityEngine
         /// <summary>Host: the clip last played or faded to.</summary>
         public string clip;
 
-        public void Play(string animation) => clip = animation;
+        /// <summary>Host: Time.time when that clip began; asking for the clip that is playing does not restart it.</summary>
+        public float started;
 
-        public void CrossFade(string animation) => clip = animation;
+        public void Play(string animation) => Begin(animation);
+
+        public void CrossFade(string animation) => Begin(animation);
+
+        void Begin(string animation)
+        {
+            if (animation == clip) return;
+            clip = animation;
+            started = Time.time;
+        }
     }
 
     /// <summary>A small sphere for the trigger check after each frame.</summary>
@@ -528,5 +538,8 @@ namespace UnityEngine
         }
 
         public bool isDone => done;
+
+        /// <summary>The engine frees the request's native memory here; the stand-in holds none.</summary>
+        public void Dispose() { }
     }
 }

@@ -122,6 +122,7 @@ public class SinglePlayerTests : IDisposable
     {
         Environment.SetEnvironmentVariable("STUB_REACHABILITY", reachability);
         Program.Click("LoadScene");
+        SceneManager.Step(0.1f);
         Assert.True(Active("NoInternetConnection"));
         Assert.False(Active("Menu"));
         Key("escape");
@@ -188,7 +189,9 @@ public class SinglePlayerTests : IDisposable
         Run(0.2f);
         Input.SetAxis("Vertical", 1);
         Run(0.5f);
-        Assert.Equal("Run Cat", GameObject.Find("cat").GetComponent<Animation>().clip);
+        var cat = GameObject.Find("cat").GetComponent<Animation>();
+        Assert.Equal("Run Cat", cat.clip);
+        Assert.True(Time.time - cat.started > 0.3f, "the run is not restarted each frame");
         Assert.InRange(PlayerPosition.z, 2.3f, 3.1f);
         Run(1.5f);
         Assert.Equal(1, Logged("Triggered so u lose"));
@@ -213,6 +216,12 @@ public class SinglePlayerTests : IDisposable
         Input.SetAxis("Vertical", 1);
         Run(0.5f);
         Assert.InRange(PlayerPosition.z, 1.1f, 1.6f);
+
+        Input.SetAxis("Horizontal", 1);
+        Input.SetAxis("Vertical", -1);
+        Run(1);
+        var forward = GameObject.FindGameObjectWithTag("Player1").transform.TransformDirection(Vector3.forward);
+        Assert.InRange(forward.x, 0.17f, 0.18f);
     }
 
     [Fact]
@@ -235,6 +244,7 @@ public class SinglePlayerTests : IDisposable
         Program.Click("PlayHide");
         Run(0.2f);
         Program.Click("PauseHide");
+        SceneManager.Step(0.1f);
         Assert.Equal(0, Time.timeScale);
         Assert.True(Active("PauseGame"));
         Assert.False(GameObject.Find("Player").GetComponent<PlayerMoveToHide>().enabled);
@@ -248,6 +258,7 @@ public class SinglePlayerTests : IDisposable
         Run(0.2f);
         var seeker = GameObject.Find("SeekPlayer");
         Program.Click("PauseSeek");
+        SceneManager.Step(0.1f);
         Assert.Equal(0, Time.timeScale);
         Assert.False(Active("Player"));
         Assert.False(seeker.GetComponent<PlayerMove>().enabled);
@@ -257,6 +268,9 @@ public class SinglePlayerTests : IDisposable
         Assert.True(Active("Player"));
         Assert.True(seeker.GetComponent<PlayerMove>().enabled);
         Assert.Equal(2, Logged("[Heyzap] interstitial"));
+        Program.Click("PauseSeek");
+        Program.Click("Restart");
+        Assert.Equal(1, Time.timeScale);
     }
 
     [Fact]
@@ -289,6 +303,13 @@ public class SinglePlayerTests : IDisposable
         Run(0.3f);
         Assert.InRange(pet.transform.position.z - z, 2.9f, 3.1f);
         Assert.Equal("Idle 2 Cat", clip("cat"));
+        Input.AddTouch(Screen.width * 0.03f, Screen.height * 0.65f, 0.25f);
+        z = pet.transform.position.z;
+        Run(0.3f);
+        Assert.InRange(pet.transform.position.z - z, 1.4f, 1.6f);
+        Input.AddTouch(Screen.width * 0.27f, Screen.height * 0.65f, 0.25f);
+        Run(0.3f);
+        Assert.Equal("sit down 2", clip("cat"));
         Movments.activeJoyStick = false;
     }
 
@@ -329,7 +350,7 @@ public class SinglePlayerTests : IDisposable
         replies.Join();
         server.Stop();
         Assert.Equal(1, Logged("connected to internet"));
-        Run(5, 20);
+        Run(6, 20);
         Assert.Equal(2, Logged("faild to connect"));
     }
 }
