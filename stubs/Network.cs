@@ -106,7 +106,7 @@ namespace UnityEngine
 
         internal static int listenPort;
 
-        internal static string Address => Environment.GetEnvironmentVariable("STUB_ADDRESS") is string s && s != "" ? s : "127.0.0.1";
+        internal static string Address => Application.Setting("STUB_ADDRESS", "127.0.0.1");
 
         public static bool isServer => listener != null;
 
@@ -381,8 +381,7 @@ namespace UnityEngine
         static HostData[] list = new HostData[0];
         static string registered;
 
-        static string Folder => Environment.GetEnvironmentVariable("STUB_MASTER_DIR") is string s && s != ""
-            ? s : Path.Combine(Path.GetTempPath(), "stub_master");
+        static string Folder => Application.Setting("STUB_MASTER_DIR", Path.Combine(Path.GetTempPath(), "stub_master"));
 
         /// <summary>Writes this player's room: type, name, address, port.</summary>
         public static void RegisterHost(string gameTypeName, string gameName)

@@ -412,8 +412,8 @@ namespace UnityEngine
     {
         static Dictionary<string, string> data;
 
-        static string FilePath => Environment.GetEnvironmentVariable("STUB_PREFS") is string s && s != ""
-            ? s : Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".stub_playerprefs");
+        static string FilePath => Application.Setting("STUB_PREFS",
+            Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".stub_playerprefs"));
 
         static Dictionary<string, string> Data => data ??= File.Exists(FilePath)
             ? File.ReadAllLines(FilePath).Select(l => l.Split('\t', 2)).Where(p => p.Length == 2).ToDictionary(p => p[0], p => p[1])
@@ -460,8 +460,8 @@ namespace UnityEngine
         {
             get
             {
-                var set = Environment.GetEnvironmentVariable("STUB_REACHABILITY");
-                if (!string.IsNullOrEmpty(set)) return Enum.Parse<NetworkReachability>(set);
+                var set = Setting("STUB_REACHABILITY", null);
+                if (set != null) return Enum.Parse<NetworkReachability>(set);
                 return NetworkInterface.GetAllNetworkInterfaces().Any(n => n.OperationalStatus == OperationalStatus.Up
                     && n.NetworkInterfaceType != NetworkInterfaceType.Loopback)
                     ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
@@ -469,7 +469,11 @@ namespace UnityEngine
         }
 
         /// <summary>Where Ping and WWW go instead of the address that the code names: STUB_NET_HOST, host[:port].</summary>
-        internal static string NetHost => Environment.GetEnvironmentVariable("STUB_NET_HOST") is string s && s != "" ? s : "127.0.0.1";
+        internal static string NetHost => Setting("STUB_NET_HOST", "127.0.0.1");
+
+        /// <summary>The environment variable, or the fallback where it is unset or empty.</summary>
+        internal static string Setting(string name, string fallback) =>
+            Environment.GetEnvironmentVariable(name) is string s && s != "" ? s : fallback;
     }
 
     public enum AndroidActivityIndicatorStyle
