@@ -334,7 +334,7 @@ public class SinglePlayerTests : IDisposable
         free.Stop();
         Environment.SetEnvironmentVariable("STUB_NET_HOST", "127.0.0.1:" + port);
         SceneManager.LoadScene("test");
-        Run(1, 20);
+        for (var i = 0; i < 20 && Logged("faild to connect") == 0; i++) Run(0.1f, 50);
         Assert.Equal(1, Logged("faild to connect to internet, trying after 2 seconds."));
         var server = new TcpListener(IPAddress.Loopback, port);
         server.Start();
@@ -346,11 +346,11 @@ public class SinglePlayerTests : IDisposable
             stream.Write("HTTP/1.1 200 OK\r\nContent-Length: 0\r\nConnection: close\r\n\r\n"u8);
         });
         replies.Start();
-        Run(2.5f, 20);
+        for (var i = 0; i < 40 && Logged("connected to internet") == 0; i++) Run(0.1f, 50);
         replies.Join();
         server.Stop();
         Assert.Equal(1, Logged("connected to internet"));
-        Run(6, 20);
+        Run(6, 50);
         Assert.Equal(2, Logged("faild to connect"));
     }
 }
