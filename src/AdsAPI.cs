@@ -24,8 +24,8 @@ public class AdsAPI : MonoBehaviour
 	{
 		// The last AdsAPI to run Awake becomes the shared instance.
 		AdsAPI.instance = this;
-		// Keeps the screen awake for the whole session; -1 is Unity's never-sleep value.
-		Screen.sleepTimeout = -1;
+		// Keeps the screen awake for the whole session.
+		Screen.sleepTimeout = SleepTimeout.NeverSleep;
 		UnityEngine.Object.DontDestroyOnLoad(this);
 	}
 

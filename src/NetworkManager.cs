@@ -132,7 +132,7 @@ public class NetworkManager : MonoBehaviour
         RequestCancelBtn.SetActive(false);
         RefreshHostList();
         Debug.LogError("Scene Loaded");
-        Screen.sleepTimeout = (int)SleepTimeout.NeverSleep;
+        Screen.sleepTimeout = SleepTimeout.NeverSleep;
 
     }
     void Update()
