@@ -74,9 +74,7 @@ public class AdsAPI : MonoBehaviour
 
 	public void HeyZapShowBanner()
 	{
-		HZBannerShowOptions hZBannerShowOptions = new HZBannerShowOptions();
-		hZBannerShowOptions.Position = "bottom";
-		HZBannerAd.ShowWithOptions(hZBannerShowOptions);
+		HZBannerAd.ShowWithOptions(new HZBannerShowOptions { Position = "bottom" });
 	}
 
 	public void HeyZapHideBanner()
