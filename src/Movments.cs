@@ -41,7 +41,7 @@ public class Movments : MonoBehaviour {
 	private Vector2 touchPos;
 
 	//Variable para la aparicion del gato en el trigger
-	int s;
+	int sitCount;
 	public float speed;
 	public GameObject cat;
 	public GameObject dog;
@@ -63,7 +63,7 @@ public class Movments : MonoBehaviour {
 		//Se guardan las animaciones en la variable anim
 		anim = cat.gameObject.GetComponent<Animation>();
 		animd = dog.gameObject.GetComponent<Animation>();
-		s=0;
+		sitCount=0;
 		//Definimos los estados
 		activeJoyStick = false;
 		isRun = false;
@@ -147,11 +147,11 @@ public class Movments : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 
-		// s is only ever incremented, so the sit animation starts once per instance, on the first
-		// frame the joystick is off.
-		if(!activeJoyStick && s ==0)
+		// sitCount is only ever incremented, so the sit animation starts once per instance, on the
+		// first frame the joystick is off.
+		if(!activeJoyStick && sitCount ==0)
 				{
-					s++;
+					sitCount++;
 					anim.CrossFade("sit down 2");
 				}
 

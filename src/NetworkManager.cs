@@ -54,7 +54,7 @@ public class NetworkManager : MonoBehaviour
 
 
 
-    private int oneI, twoI, threeI, goI, k,m;
+    private int oneI, twoI, threeI, goI, serverInitCount,m;
     private Boolean stringloaded;
     string me = "Tess Want to join you";
     string me2 = "Greta Accept your Request";
@@ -101,7 +101,7 @@ public class NetworkManager : MonoBehaviour
         isback = false;
         isQuitGame = false;
         Player1Quit = false;
-        k = m = 0;
+        serverInitCount = m = 0;
         CatchMeButtons.SetActive(false);
         runCounter=false;
         round2 = false;
@@ -372,9 +372,9 @@ public class NetworkManager : MonoBehaviour
     void CountDown()
     {
         Text_CountDown.SetActive(false);
-        // Setting k to 1 still leaves OnServerInitialized free to spawn once more, because it
-        // spawns while k <= 1 and then increments k.
-        k = 1;
+        // Setting serverInitCount to 1 still leaves OnServerInitialized free to spawn once more,
+        // because it spawns while serverInitCount <= 1 and then increments it.
+        serverInitCount = 1;
        
     }
 
@@ -392,12 +392,12 @@ public class NetworkManager : MonoBehaviour
     {
         Debug.Log("Server Initializied");
         myServerYou = true;
-        // k stops a second server initialisation from spawning a second host player.
-        if (k <= 1)
+        // serverInitCount stops a second server initialisation from spawning a second host player.
+        if (serverInitCount <= 1)
         {
             SpawnPlayer();
         }
-        k++;
+        serverInitCount++;
     }
 
     void OnDisconnectedFromServer(NetworkDisconnection info)

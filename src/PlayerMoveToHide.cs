@@ -92,9 +92,9 @@ public class PlayerMoveToHide : MonoBehaviour {
 			hideYourSelf.SetActive (false);
 		}
  
-			int time1 = ( int )hiddenTimer ;
+			int hiddenTime = ( int )hiddenTimer ;
 			hiddenTimer = hiddenTimer - Time . deltaTime ;
-			hidtimetxt . text = time1 . ToString ();
+			hidtimetxt . text = hiddenTime . ToString ();
  
 			if (hiddenTimer <= 0.0f) {
 				
