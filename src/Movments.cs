@@ -159,7 +159,11 @@ public class Movments : MonoBehaviour {
 
 	
 
-		if(Input.GetKey("up") && GetComponent<NetworkView>().isMine)
+		//Para el multijugador
+		if(!GetComponent<NetworkView>().isMine)
+			return;
+		
+		if(Input.GetKey("up"))
 				{
 		
 				
@@ -167,7 +171,7 @@ public class Movments : MonoBehaviour {
 						transform.Translate (Vector3.forward * Time.deltaTime * speed);
 						anim.CrossFade ("Run Cat");
 				}
-		if(Input.GetKey("down") && GetComponent<NetworkView>().isMine)
+		if(Input.GetKey("down"))
 				{
 		
 				
@@ -176,10 +180,6 @@ public class Movments : MonoBehaviour {
 						anim.CrossFade ("Run Cat");
 				}
 
-		//Para el multijugador
-		if(!GetComponent<NetworkView>().isMine)
-			return;
-		
 		// Touch input is processed only for the locally owned character.
 		if(activeJoyStick && GetComponent<NetworkView>().isMine)
 		{	
